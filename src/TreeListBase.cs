@@ -80,7 +80,7 @@ namespace Autodesk.DevExpressUiaSupport
         {
             if (this.Owner is TabPage tabPage)
             {
-                tabPage.Select();
+                (this.Parent.Owner as TabControl).SelectedTab = tabPage;
             }
             else
             {

@@ -12,6 +12,8 @@ namespace Autodesk.DevExpressUiaSupport
 {
     public partial class TreeControlAccessible : ItemContainerAccessible
     {
+        private Dictionary<string, TreeNodeAccessible> _nodeIdAccesisbleDic;
+
         public TreeControlAccessible(Control owner, UiaAccessibleObjectBase parent) : base(owner, parent)
         {
             _nodeIdAccesisbleDic = new Dictionary<string, TreeNodeAccessible>();
@@ -55,10 +57,8 @@ namespace Autodesk.DevExpressUiaSupport
             foreach (TreeListNode node in nodes)
             {
                 var nodeId = TreeNodeAccessible.GetNodeId(node);
-                if (_nodeIdAccesisbleDic.ContainsKey(nodeId))
-                    return;
-
-                _CreatNodeAccessible(node, nodeId);
+                if (!_nodeIdAccesisbleDic.ContainsKey(nodeId))
+                    _CreatNodeAccessible(node, nodeId);
 
                 if (node.Expanded)
                 {
@@ -76,10 +76,8 @@ namespace Autodesk.DevExpressUiaSupport
             foreach (TreeNode node in nodes)
             {
                 var nodeId = TreeNodeAccessible.GetNodeId(node);
-                if (_nodeIdAccesisbleDic.ContainsKey(nodeId))
-                    return;
-
-                _CreatNodeAccessible(node, nodeId);
+                if (!_nodeIdAccesisbleDic.ContainsKey(nodeId))
+                    _CreatNodeAccessible(node, nodeId);
 
                 if (node.IsExpanded)
                 {

@@ -15,6 +15,8 @@ namespace Autodesk.DevExpressUiaSupport
         {
         }
 
+        public ToggleState ToggleState { get; set; }
+
         public override object VirtualItem
         {
             get
@@ -43,7 +45,7 @@ namespace Autodesk.DevExpressUiaSupport
 
         public override object GetPattern(int patternId)
         {
-            if (patternId == 10000)
+            if (patternId == 10015)
             {
                 return this;
             }
