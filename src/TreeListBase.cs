@@ -30,11 +30,11 @@ namespace Autodesk.DevExpressUiaSupport
             IntPtr handle;
             if (tab != null)
             {
-                handle = tab.SelectedTab.Handle;
+                handle = tab.SelectedTab?.Handle ?? IntPtr.Zero;
             }
             else
             {
-                handle = ((DevExpress.XtraTab.XtraTabControl)(this.Owner)).SelectedTabPage.Handle;
+                handle = ((DevExpress.XtraTab.XtraTabControl)(this.Owner)).SelectedTabPage?.Handle ?? IntPtr.Zero;
             }
 
             var selectedTabpage = UiaObjectAccessor.TryGetAccessible(handle);

@@ -421,6 +421,13 @@ namespace DevExpress.XtraTab
                 _tabControl.SelectedTabPage = item;
             }
         }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            _tabControl.Controls.Clear();
+            _tabControl.SelectedTabPage = null;
+        }
     }
 }
 

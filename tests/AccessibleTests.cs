@@ -200,6 +200,9 @@ namespace Autodesk.DevExpressUiaSupport.Tests
                 Assert.Equal(1, (int)((dynamic)page.GetPatternProvider(10010)).IsSelected);
                 Assert.Equal("TreeControlAccessible", page.Children.Single().GetType().Name);
             }
+
+            _tabControl.TabPages.Clear();
+            _xtraTabControl.TabPages.Clear();
         }
 
         [Fact]
