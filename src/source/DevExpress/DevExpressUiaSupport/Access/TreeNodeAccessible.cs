@@ -45,11 +45,11 @@ namespace Autodesk.DevExpressUiaSupport
 
         public override object GetPattern(int patternId)
         {
-            if (patternId == 10015)
+            if (patternId == (int)UIA_PatternIds.UIA_TogglePatternId)
             {
                 return this;
             }
-            else if (patternId == 10002)
+            else if (patternId == (int)UIA_PatternIds.UIA_ValuePatternId)
             {
                 return this;
             }
