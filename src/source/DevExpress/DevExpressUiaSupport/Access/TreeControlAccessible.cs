@@ -12,11 +12,11 @@ namespace Autodesk.DevExpressUiaSupport
 {
     public partial class TreeControlAccessible : ItemContainerAccessible
     {
-        private Dictionary<string, TreeNodeAccessible> _nodeIdAccesisbleDic;
+        private Dictionary<string, TreeNodeAccessible> _nodeIdAccessibleDic;
 
         public TreeControlAccessible(Control owner, UiaAccessibleObjectBase parent) : base(owner, parent)
         {
-            _nodeIdAccesisbleDic = new Dictionary<string, TreeNodeAccessible>();
+            _nodeIdAccessibleDic = new Dictionary<string, TreeNodeAccessible>();
 
             var diTreeList = owner as TreeList;
             if (diTreeList != null)
@@ -25,7 +25,7 @@ namespace Autodesk.DevExpressUiaSupport
                 diTreeList.MouseDown += _OnMouseDownEvent;
                 diTreeList.MouseDoubleClick += _OnMouseDoubleClick;
                 diTreeList.NodeChanged += _NodeChangedEvent;
-                diTreeList.AfterExpand += _OnUiaNodeExpendedEvent;
+                diTreeList.AfterExpand += _OnUiaNodeExpandedEvent;
                 diTreeList.AfterCollapse += _OnUiaNodeCollapsedEvent;
                 diTreeList.CellValueChanged += _OnCellValueChangedEvent;
 
@@ -36,7 +36,7 @@ namespace Autodesk.DevExpressUiaSupport
                 var treeView = owner as TreeView;
                 if (treeView != null)
                 {
-                    treeView.AfterExpand += _OnUiaNodeExpendedEvent;
+                    treeView.AfterExpand += _OnUiaNodeExpandedEvent;
                     treeView.AfterCollapse += _OnUiaNodeCollapsedEvent;
                     CreateTreeNodeAccessibleChildren(treeView.Nodes);
                 }
@@ -57,8 +57,8 @@ namespace Autodesk.DevExpressUiaSupport
             foreach (TreeListNode node in nodes)
             {
                 var nodeId = TreeNodeAccessible.GetNodeId(node);
-                if (!_nodeIdAccesisbleDic.ContainsKey(nodeId))
-                    _CreatNodeAccessible(node, nodeId);
+                if (!_nodeIdAccessibleDic.ContainsKey(nodeId))
+                    _CreateNodeAccessible(node, nodeId);
 
                 if (node.Expanded)
                 {
@@ -76,8 +76,8 @@ namespace Autodesk.DevExpressUiaSupport
             foreach (TreeNode node in nodes)
             {
                 var nodeId = TreeNodeAccessible.GetNodeId(node);
-                if (!_nodeIdAccesisbleDic.ContainsKey(nodeId))
-                    _CreatNodeAccessible(node, nodeId);
+                if (!_nodeIdAccessibleDic.ContainsKey(nodeId))
+                    _CreateNodeAccessible(node, nodeId);
 
                 if (node.IsExpanded)
                 {
@@ -95,10 +95,10 @@ namespace Autodesk.DevExpressUiaSupport
 
         protected override void RemoveAccessible(object sender, EventArgs e)
         {
-            if (_nodeIdAccesisbleDic != null)
+            if (_nodeIdAccessibleDic != null)
             {
-                _nodeIdAccesisbleDic.Clear();
-                _nodeIdAccesisbleDic = null;
+                _nodeIdAccessibleDic.Clear();
+                _nodeIdAccessibleDic = null;
             }
 
             base.RemoveAccessible(sender, e);
@@ -172,12 +172,12 @@ namespace Autodesk.DevExpressUiaSupport
         /// <param name="e"></param>
         private void _OnCellValueChangedEvent(object sender, EventArgs e)
         {
-            var changeChangedEvent = e as CellValueChangedEventArgs;
-            if(changeChangedEvent != null)
+            var cellValueChangedEventArgs = e as CellValueChangedEventArgs;
+            if(cellValueChangedEventArgs != null)
             {
-                var uiaNode = _GetNodeAccessible(changeChangedEvent.Node);
-                var columnNumber = changeChangedEvent.Column.AbsoluteIndex;
-                var value = $"{columnNumber}:{changeChangedEvent.Value}";
+                var uiaNode = _GetNodeAccessible(cellValueChangedEventArgs.Node);
+                var columnNumber = cellValueChangedEventArgs.Column.AbsoluteIndex;
+                var value = $"{columnNumber}:{cellValueChangedEventArgs.Value}";
                 uiaNode?.RaiseAutomationPropertyChangedEvent(30045, string.Empty, value);
             }
         }
@@ -187,7 +187,7 @@ namespace Autodesk.DevExpressUiaSupport
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void _OnUiaNodeExpendedEvent(object sender, EventArgs e)
+        private void _OnUiaNodeExpandedEvent(object sender, EventArgs e)
         {
             var nodeId = string.Empty;
             var treeListEventArgs = e as NodeEventArgs;
@@ -195,9 +195,9 @@ namespace Autodesk.DevExpressUiaSupport
             {
                 var node = treeListEventArgs.Node;
                 nodeId = TreeNodeAccessible.GetNodeId(node);
-                if (!_nodeIdAccesisbleDic.ContainsKey(nodeId))
+                if (!_nodeIdAccessibleDic.ContainsKey(nodeId))
                 {
-                    _CreatNodeAccessible(node, nodeId);
+                    _CreateNodeAccessible(node, nodeId);
                 }
 
                 // Expand child
@@ -210,9 +210,9 @@ namespace Autodesk.DevExpressUiaSupport
                 {
                     var node = treeNodeEventArgs.Node;
                     nodeId = TreeNodeAccessible.GetNodeId(node);
-                    if (!_nodeIdAccesisbleDic.ContainsKey(nodeId))
+                    if (!_nodeIdAccessibleDic.ContainsKey(nodeId))
                     {
-                        _CreatNodeAccessible(node, nodeId);
+                        _CreateNodeAccessible(node, nodeId);
                     }
 
                     // Expand child
@@ -224,18 +224,18 @@ namespace Autodesk.DevExpressUiaSupport
             if (!UIASupport.IsUIARecordingEnabled)
                 return;
 
-            if (_nodeIdAccesisbleDic.TryGetValue(nodeId, out var uiaNode))
+            if (_nodeIdAccessibleDic.TryGetValue(nodeId, out var uiaNode))
             {
                 uiaNode.RaiseAutomationPropertyChangedEvent(30086, uiaNode.ToggleState, ToggleState.ToggleState_On);
                 uiaNode.ToggleState = ToggleState.ToggleState_On;
             }
         }
 
-        private void _CreatNodeAccessible(object node, string id)
+        private void _CreateNodeAccessible(object node, string id)
         {
             TreeNodeAccessible uiaNode = UiaAccessibleFactory.CreateVirtualItemAccessible<TreeNodeAccessible>(node, this, AccessibleRole.OutlineItem);
             if (uiaNode != null)
-                _nodeIdAccesisbleDic.Add(id, uiaNode);
+                _nodeIdAccessibleDic.Add(id, uiaNode);
         }
 
         private void _OnUiaNodeCollapsedEvent(object sender, EventArgs e)
@@ -259,7 +259,7 @@ namespace Autodesk.DevExpressUiaSupport
             if (!UIASupport.IsUIARecordingEnabled)
                 return;
 
-            if (_nodeIdAccesisbleDic.TryGetValue(nodeId, out var uiaNode))
+            if (_nodeIdAccessibleDic.TryGetValue(nodeId, out var uiaNode))
             {
                 uiaNode.RaiseAutomationPropertyChangedEvent(30086, uiaNode.ToggleState, ToggleState.ToggleState_Off);
                 uiaNode.ToggleState = ToggleState.ToggleState_Off;
@@ -269,7 +269,7 @@ namespace Autodesk.DevExpressUiaSupport
         private TreeNodeAccessible _GetNodeAccessible(TreeListNode node)
         {
             var nodeId = TreeNodeAccessible.GetNodeId(node);
-            if (_nodeIdAccesisbleDic.TryGetValue(nodeId, out var uiaNode))
+            if (_nodeIdAccessibleDic.TryGetValue(nodeId, out var uiaNode))
                 return uiaNode;
             return null;
         }
