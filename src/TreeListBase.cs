@@ -34,7 +34,7 @@ namespace Autodesk.DevExpressUiaSupport
             }
             else
             {
-                handle = ((DevExpress.XtraTab.XtraTabControl)(this.Owner)).SelectedTabPage?.Handle ?? IntPtr.Zero;
+                handle = ((DevExpress.XtraTab.XtraTabControl)this.Owner).SelectedTabPage?.Handle ?? IntPtr.Zero;
             }
 
             var selectedTabpage = UiaObjectAccessor.TryGetAccessible(handle);
@@ -84,9 +84,9 @@ namespace Autodesk.DevExpressUiaSupport
             }
             else
             {
-                if (this.Owner is DevExpress.XtraTab.XtraTabPage tabPage2)
+                if (this.Owner is DevExpress.XtraTab.XtraTabPage xtraTabPage)
                 {
-                    (this.Parent.Owner as DevExpress.XtraTab.XtraTabControl).SelectedTabPage = tabPage2;
+                    (this.Parent.Owner as DevExpress.XtraTab.XtraTabControl).SelectedTabPage = xtraTabPage;
                 }
             }
         }
@@ -104,11 +104,11 @@ namespace Autodesk.DevExpressUiaSupport
         {
             if (owner is DevExpress.XtraBars.Controls.DockedBarControl barcontrol)
             {
-                var eyecatcher = barcontrol.AccessibilityObject;
-                var childrencount = eyecatcher.GetChildCount();
-                for (int i = 0; i < childrencount; i++)
+                var accessibilityObject = barcontrol.AccessibilityObject;
+                var childCount = accessibilityObject.GetChildCount();
+                for (int i = 0; i < childCount; i++)
                 {
-                    var item = eyecatcher.GetChild(i);
+                    var item = accessibilityObject.GetChild(i);
                     if (item.Role == AccessibleRole.PushButton)
                     {
                         DevExpress.XtraBars.BarItemLink dexpressbutton = _GetItemByName(barcontrol, item.Description);
@@ -148,7 +148,7 @@ namespace Autodesk.DevExpressUiaSupport
                     var barItem = value as DevExpress.XtraBars.BarItemLink;
                     if (barItem != null)
                     {
-                        barItem.Item.ItemClick += this._OnBarButtonItemMouseClickedEvnt;
+                        barItem.Item.ItemClick += this._OnBarButtonItemMouseClickedEvent;
                         base.VirtualItem = barItem;
                     }
                 }
@@ -181,19 +181,18 @@ namespace Autodesk.DevExpressUiaSupport
             var dexpressbtn = this.VirtualItem as DevExpress.XtraBars.BarItemLink;
             if (dexpressbtn != null)
             {
-                UiaRect rect = new UiaRect
+                return new UiaRect
                 {
                     top = dexpressbtn.ScreenBounds.Y,
                     left = dexpressbtn.ScreenBounds.X,
                     width = dexpressbtn.ScreenBounds.Width,
                     height = dexpressbtn.ScreenBounds.Height
                 };
-                return rect;
             }
             return base.GetRect();
         }
 
-        private void _OnBarButtonItemMouseClickedEvnt(object sender, EventArgs e)
+        private void _OnBarButtonItemMouseClickedEvent(object sender, EventArgs e)
         {
             if (e is DevExpress.XtraBars.ItemClickEventArgs)
             {
