@@ -45,32 +45,32 @@ namespace Autodesk.DevExpressUiaSupport
                     }
                     else if (idxRow == -1)
                     {
-                        TreeListColumn targetNode = null;
+                        TreeListColumn targetColumn = null;
                         foreach (TreeListColumn column in treeListControl.Columns)
                         {
                             if (column.AbsoluteIndex == idxColumn)
                             {
-                                targetNode = column;
+                                targetColumn = column;
                                 break;
                             }
                         }
 
-                        if (targetNode == null)
+                        if (targetColumn == null)
                         {
                             throw new ArgumentException("wrong arguements");
                         }
 
-                        treeListControl.MakeColumnVisible(targetNode);
+                        treeListControl.MakeColumnVisible(targetColumn);
 
                         treeListControl.ViewInfo.CalcViewInfo();
-                        var targetNodeInfo = treeListControl.ViewInfo.ColumnsInfo[targetNode];
-                        if (targetNodeInfo == null)
+                        var targetColumnInfo = treeListControl.ViewInfo.ColumnsInfo[targetColumn];
+                        if (targetColumnInfo == null)
                         {
                             throw new ArgumentException("wrong arguements");
                         }
 
-                        offsetX = targetNodeInfo.Bounds.X + (targetNodeInfo.Bounds.Width / 2);
-                        offsetY = targetNodeInfo.Bounds.Y + (treeListControl.ViewInfo.ColumnPanelHeight / 2);
+                        offsetX = targetColumnInfo.Bounds.X + (targetColumnInfo.Bounds.Width / 2);
+                        offsetY = targetColumnInfo.Bounds.Y + (treeListControl.ViewInfo.ColumnPanelHeight / 2);
                     }
                     else
                     {
