@@ -157,12 +157,11 @@ namespace Autodesk.DevExpressUiaSupport
 
         public override void Invoke()
         {
-            Action method = () =>
+            UiaObjectAccessor.InvokeAsync(() =>
             {
                 var dexpressbtn = this.VirtualItem as DevExpress.XtraBars.BarItemLink;
                 dexpressbtn?.Item.PerformClick();
-            };
-            UiaObjectAccessor.InvokeAsync(method);
+            });
         }
 
         protected override string GetControlId()
